@@ -52,6 +52,11 @@ public class Info : MonoBehaviour
         Application.OpenURL(instagram);
     }
 
+    public void PrivacyPolicy()
+    {
+        Application.OpenURL(privacyPolicy);
+    }
+
     IEnumerator LoadLinks()
     {
         Debug.Log("load links");

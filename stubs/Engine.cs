@@ -66,15 +66,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             time += deltaTime;
 
-            foreach (var script in Scripts().Where(s => !s.started))
-            {
-                if (Alive(script))
-                {
-                    script.started = true;
-                    Send(script, "Start");
-                }
-            }
-
+            StartScripts();
             Call("Update");
 
             foreach (var routine in routines.ToList())
@@ -158,6 +150,18 @@ namespace UnityEngine
             routine.until = time + (routine.body.Current is WaitForSeconds wait ? wait.seconds : 0);
         }
 
+        private static void StartScripts()
+        {
+            foreach (var script in Scripts().Where(s => !s.started))
+            {
+                if (Alive(script))
+                {
+                    script.started = true;
+                    Send(script, "Start");
+                }
+            }
+        }
+
         private static List<Component> Scripts() => live.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => c.awoken).ToList();
 
         private static bool Alive(Component script) => !script.destroyed && script.gameObject.activeInHierarchy;
@@ -213,7 +217,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys what DontDestroyOnLoad did not keep, builds the scene and wakes its active objects.
+        /// Destroys what DontDestroyOnLoad did not keep, builds the scene, wakes its active objects and
+        /// starts them, so that the scene stands as its first frame shows it.
         /// </summary>
         private static void Load()
         {
@@ -225,6 +230,7 @@ namespace UnityEngine
             SceneManager.builders[index]();
             building = false;
             live.ToList().ForEach(Wake);
+            StartScripts();
         }
     }
 }
