@@ -140,7 +140,19 @@ namespace UnityEngine
 
         private static void Advance(Routine routine)
         {
-            if (!routine.body.MoveNext())
+            bool running;
+
+            try
+            {
+                running = routine.body.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                running = false;
+            }
+
+            if (!running)
             {
                 routines.Remove(routine);
                 return;

@@ -8,10 +8,14 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using GalmeLin;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+
+// The engine stand-in keeps its state in statics, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// Each test starts the example host afresh, with its own PlayerPrefs file, and plays it with the
@@ -214,6 +218,9 @@ public class GameTests
     {
         using var server = new Server(200, "{\"facebook\":\"http://f\",\"youtube\":\"http://y\",\"instagram\":\"http://i\",\"privacyPolicy\":\"http://p\"}");
         Assert.Equal(new[] { "open http://f", "open http://y", "open http://i", "open http://p" }, OpenLinks(server.url));
+        Run("click MainMenu.Play", "click GameUI.Menu");
+        Pump();
+        Assert.Equal(1, server.requests);
     }
 
     [Fact]
@@ -249,7 +256,9 @@ public class GameTests
         Play();
         Assert.True(Shown("Tutorial"));
         Assert.False(Shown("TapToStart"));
-        Run("touch 100", "touch 1000", "wait 0.1", "touch 100");
+        Run("touch 100", "touch 1000", "wait 0.1");
+        Assert.Empty(Obstacles());
+        Run("touch 100");
         Assert.Equal("Ready !", Text("TutorialText"));
         Assert.Equal(2, Obstacles().Count);
         Run("wait 1");
@@ -392,5 +401,18 @@ public class GameTests
         Assert.Equal("frame 2", animation.sprite.name);
         Run("wait 3");
         Assert.Equal("frame 0", animation.sprite.name);
+    }
+
+    [Fact]
+    public void LastScoresKeepTenSlotsNewestFirst()
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            PlayerPrefs.SetInt("scores" + i, 10 - i);
+        }
+
+        Assert.Equal(new[] { 42, 10, 9, 8, 7, 6, 5, 4, 3, 2 }, Utils.LastScores("scores", 42));
+        Utils.SetLastScores("scores", 7);
+        Assert.Equal((7, 42, 3), (PlayerPrefs.GetInt("scores0", 0), PlayerPrefs.GetInt("scores1", 0), PlayerPrefs.GetInt("scores9", 0)));
     }
 }
