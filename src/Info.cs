@@ -10,10 +10,10 @@ using UnityEngine.Networking;
 public class Info : MonoBehaviour
 {
     public string jsonUrl = "";
-    private string facebook = "https://www.facebook.com/examplestudio.page";
-    private string youtube = "https://www.youtube.com/channel/EXAMPLE_CHANNEL_ID";
-    private string instagram = "https://www.instagram.com/examplestudiogames";
-    private string privacyPolicy = "https://sites.google.com/view/examplestudio-privacypolicy/home";
+    private static string facebook = "https://www.facebook.com/examplestudio.page";
+    private static string youtube = "https://www.youtube.com/channel/EXAMPLE_CHANNEL_ID";
+    private static string instagram = "https://www.instagram.com/examplestudiogames";
+    private static string privacyPolicy = "https://sites.google.com/view/examplestudio-privacypolicy/home";
 
     /// <summary>
     /// This is static, so after one successful load, later Start calls this session skip the
@@ -60,7 +60,7 @@ public class Info : MonoBehaviour
     IEnumerator LoadLinks()
     {
         Debug.Log("load links");
-        UnityWebRequest www = UnityWebRequest.Get(jsonUrl);
+        using UnityWebRequest www = UnityWebRequest.Get(jsonUrl);
         yield return www.SendWebRequest();
 
         // On failure, isCached stays false, so the next Start tries again.

@@ -111,12 +111,12 @@ public class MainMenu : MonoBehaviour
 
     private void CurrentBackFunction()
     {
-        SoundManager.instance.PlayButtonSound();
         // Back from the main menu opens the quit pop-up. Back inside the pop-up cancels it, and
         // does not quit.
         switch (currentMenuIndex)
         {
             case 0:
+                SoundManager.instance.PlayButtonSound();
                 ShowQuitPopUp();
                 break;
             case 1:

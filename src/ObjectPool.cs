@@ -72,22 +72,22 @@ public class ObjectPool : MonoBehaviour
 
     public GameObject ReuseObjectLeft()
     {
-        // The integer Random.Range excludes 8, so index is 0–7. The draw repeats until an inactive
-        // object is found.
-        int index = Random.Range(0, 8);
+        // The integer Random.Range excludes the count, so any index of the list can come up. The
+        // draw repeats until an inactive object is found.
+        int index = Random.Range(0, objectListLeft.Count);
         while(objectListLeft[index].activeInHierarchy)
         {
-            index = Random.Range(0, 8);
+            index = Random.Range(0, objectListLeft.Count);
         }
         return objectListLeft[index];
     }
 
     public GameObject ReuseObjectRight()
     {
-        int index = Random.Range(0, 8);
+        int index = Random.Range(0, objectListRight.Count);
         while (objectListRight[index].activeInHierarchy)
         {
-            index = Random.Range(0, 8);
+            index = Random.Range(0, objectListRight.Count);
         }
         return objectListRight[index];
     }

@@ -534,7 +534,7 @@ namespace UnityEngine.Networking
     /// <summary>
     /// A real HTTP GET through HttpClient; a coroutine that yields SendWebRequest waits for it.
     /// </summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
         private string url;
@@ -545,6 +545,11 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
 
         public AsyncOperation SendWebRequest() => new AsyncOperation { task = Send() };
+
+        // The stand-in holds no native handles: the shared client stays, the response is read whole.
+        public void Dispose()
+        {
+        }
 
         private async Task Send()
         {

@@ -88,16 +88,31 @@ public class GameTests
         }
     }
 
+    static readonly (FieldInfo, object)[] infoStatics = typeof(Info).GetFields(BindingFlags.NonPublic | BindingFlags.Static)
+        .Select(f => (f, f.GetValue(null))).ToArray();
+
     /// <summary>
-    /// A new run of the host with the links JSON at url: presses the four link buttons once the
-    /// request has had time to finish, and returns what they opened.
+    /// A new run of the host, Info's statics as they first were, with the links JSON at url: presses
+    /// the four link buttons once the request has had time to finish, and returns what they opened.
     /// </summary>
     static string[] OpenLinks(string url)
     {
-        typeof(Info).GetField("isCached", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        foreach (var (field, value) in infoStatics)
+        {
+            field.SetValue(null, value);
+        }
+
         Example.jsonUrl = url;
         Start();
         Pump();
+        return Opened();
+    }
+
+    /// <summary>
+    /// Presses the menu's four link buttons and returns what they opened.
+    /// </summary>
+    static string[] Opened()
+    {
         var output = new StringWriter();
         Console.SetOut(output);
         Run("click Info.Facebook", "click Info.Youtube", "click Info.Instagram", "click Info.PrivacyPolicy");
@@ -221,6 +236,7 @@ public class GameTests
         Run("click MainMenu.Play", "click GameUI.Menu");
         Pump();
         Assert.Equal(1, server.requests);
+        Assert.Equal(new[] { "open http://f", "open http://y", "open http://i", "open http://p" }, Opened());
     }
 
     [Fact]
