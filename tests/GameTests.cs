@@ -232,11 +232,12 @@ public class GameTests
     public void LinksAreReplacedFromTheServedJsonAndOpened()
     {
         using var server = new Server(200, "{\"facebook\":\"http://f\",\"youtube\":\"http://y\",\"instagram\":\"http://i\",\"privacyPolicy\":\"http://p\"}");
-        Assert.Equal(new[] { "open http://f", "open http://y", "open http://i", "open http://p" }, OpenLinks(server.url));
+        var served = new[] { "open http://f", "open http://y", "open http://i", "open http://p" };
+        Assert.Equal(served, OpenLinks(server.url));
         Run("click MainMenu.Play", "click GameUI.Menu");
         Pump();
         Assert.Equal(1, server.requests);
-        Assert.Equal(new[] { "open http://f", "open http://y", "open http://i", "open http://p" }, Opened());
+        Assert.Equal(served, Opened());
     }
 
     [Fact]
