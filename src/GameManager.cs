@@ -59,8 +59,8 @@ public class GameManager : MonoBehaviour
 
         // Start positions match leftCanClick and rightCanClick being true: left toggles between
         // -0.45 and -2.5, right between 2.5 and 0.45.
-        playerLeft = Instantiate(playerPrefabBlack, new Vector3(-0.45f, 0, 0), Quaternion.identity) as GameObject;
-        playerRight = Instantiate(playerPrefabWhite, new Vector3(2.5f, 0, 0), Quaternion.identity) as GameObject;
+        playerLeft = Instantiate(playerPrefabBlack, new Vector3(-0.45f, 0, 0), Quaternion.identity);
+        playerRight = Instantiate(playerPrefabWhite, new Vector3(2.5f, 0, 0), Quaternion.identity);
 
         leftCanClick = true;
         rightCanClick = true;
