@@ -70,16 +70,15 @@ public class Info : MonoBehaviour
         }
         else
         {
-            var stringJSON = www.downloadHandler.text.ToString();
-            var objJSON = JsonUtility.FromJson<Links>(stringJSON);
+            var links = JsonUtility.FromJson<Links>(www.downloadHandler.text);
 
             // All four links are overwritten only when parsing produced an object.
-            if (objJSON != null)
+            if (links != null)
             {
-                facebook = objJSON.facebook;
-                youtube = objJSON.youtube;
-                instagram = objJSON.instagram;
-                privacyPolicy = objJSON.privacyPolicy;
+                facebook = links.facebook;
+                youtube = links.youtube;
+                instagram = links.instagram;
+                privacyPolicy = links.privacyPolicy;
                 isCached = true;
             }   
         }
