@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace GalmeLin
@@ -41,18 +40,18 @@ namespace GalmeLin
         /// </summary>
         public static int[] LastScores(string name, int last)
         {
-            Int32[] a = new int[10];
+            int[] scores = new int[10];
             // Array:kendi iċini sıfırlıyıor
-            a[0] = last;
+            scores[0] = last;
 
             for (int i = 0; i < 9; i++)
-                a[i + 1] = PlayerPrefs.GetInt(name + i, 0);
+                scores[i + 1] = PlayerPrefs.GetInt(name + i, 0);
 
             // Writes begin only after all reads, so no slot is overwritten before it shifts.
             for (int j = 0; j < 10; j++)
-                PlayerPrefs.SetInt(name + j, a[j]);
+                PlayerPrefs.SetInt(name + j, scores[j]);
 
-            return a;
+            return scores;
         }
 
         /// <summary>
@@ -60,7 +59,7 @@ namespace GalmeLin
         /// </summary>
         public static void SetLastScores(string name, int last)
         {
-            Int32[] LastScoreRank = new int[10];
+            int[] LastScoreRank = new int[10];
             LastScoreRank[0] = last;
 
             for (int i = 0; i < 10; i++)
