@@ -40,7 +40,7 @@ public class MoveObject : MonoBehaviour
         if (other.gameObject.CompareTag("deactivate"))
         {
             gameObject.SetActive(false);
-            gameObject.transform.position = new Vector3(0, 0, 0);
+            transform.position = Vector3.zero;
         }
 
         // Each side trigger fires the next obstacle on that side, keeping a continuous chain.
